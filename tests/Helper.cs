@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BESTTIME_MASTER_for_RINK;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test gets its own database and settings file, and the window as the program starts it.
+public class Helper : IDisposable
+{
+	public frmMain Form;
+	public string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+	public Helper()
+	{
+		Directory.CreateDirectory(Folder);
+		MainModule.Provider = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + Path.Combine(Folder, "test.accdb");
+		Settings.FileName = Path.Combine(Folder, "Settings.bin");
+		Settings.Instance = new Settings();
+	}
+
+	public void Start()
+	{
+		Form = new frmMain();
+		Form.Show();
+		Application.DoEvents();
+	}
+
+	public T Find<T>(string name) where T : class
+	{
+		return Form.Controls.Find(name, true)[0] as T;
+	}
+
+	public void SelectView(int index)
+	{
+		((ToolStripComboBox)Form.MainMenuStrip.Items["tscbSelectView"]).SelectedIndex = index;
+		Application.DoEvents();
+	}
+
+	// Closes the next message box and returns its title.
+	public string CloseMessageBox(Action action)
+	{
+		string title = null;
+		Timer timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible);
+			if (box != null) {
+				title = box.Text;
+				box.Close();
+				timer.Stop();
+			}
+		};
+		timer.Start();
+		action();
+		timer.Stop();
+		return title;
+	}
+
+	public void Dispose()
+	{
+		if (Form != null) {
+			Form.Dispose();
+		}
+	}
+}
