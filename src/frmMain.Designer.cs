@@ -121,7 +121,7 @@ namespace BESTTIME_MASTER_for_RINK
 				NewView(dgvDatabase, lbDatabaseTable, gbDatabaseFilter),
 			};
 
-			tscbSelectView = new ToolStripComboBox { Name = "tscbSelectView", DropDownStyle = ComboBoxStyle.DropDownList, Font = new Font("MS UI Gothic", 9F) };
+			tscbSelectView = new ToolStripComboBox { Name = "tscbSelectView", DropDownStyle = ComboBoxStyle.DropDownList };
 			tscbSelectView.Items.AddRange(new object[] { "ベストタイム", "個人", "レース", "グラフ", "種目", "データベース" });
 			miView = new ToolStripMenuItem("表示(&V)") { Name = "miView" };
 			tsmiPrint = new ToolStripMenuItem("印刷(&P)") { Name = "tsmiPrint" };
@@ -151,9 +151,9 @@ namespace BESTTIME_MASTER_for_RINK
 			lbDatabaseTable.SelectedIndexChanged += SetdgvDatabase;
 			dgvDatabase.CellValidating += dgvDatabase_CellValidating;
 			dgvDatabase.RowValidated += dgvDatabase_RowValidated;
-			foreach (Control c in gbDatabaseFilter.Controls) {
-				c.TextChanged += DatabaseFilter_Changed;
-			}
+			gbDatabaseFilter.Controls[0].TextChanged += DatabaseFilter_Changed;
+			gbDatabaseFilter.Controls[1].TextChanged += DatabaseFilter_Changed;
+			((ComboBox)gbDatabaseFilter.Controls["cbFilter"]).SelectedIndexChanged += DatabaseFilter_Changed;
 			foreach (SplitContainer sc in new SplitContainer[] { scBesttimeView1, scIndivisualView1, scRaceView1 }) {
 				sc.SplitterMoved += SplitContainer_SplitterMoved;
 			}

@@ -97,6 +97,8 @@ namespace BESTTIME_MASTER_for_RINK
 			DataTable dt = MainModule.GetTableFromSQL(strSQL, values);
 			ResettsProgressBar(tscbSelectView.Text + " を読み込んでいます...", dt.Columns.Count);
 			intFrozenIndex = intIndex;
+			// 前回のコンボボックス列も残さない
+			dgv.Columns.Clear();
 			dgv.DataSource = dt;
 			for (int i = 0; i < dgv.Columns.Count; i++) {
 				dgv.SetDataGridViewColumn(i);
@@ -161,7 +163,7 @@ namespace BESTTIME_MASTER_for_RINK
 		{
 			SetdgvData(dgvDatabase, 0, "SELECT * FROM " + GetDatabaseSource("情報"));
 			foreach (string strName in new string[] { "性別", "グループ", "会場" }) {
-				if (dgvDatabase.Columns.Contains(strName)) {
+				if (dgvDatabase.Columns.Contains(strName) && !lbDatabaseTable.Text.Equals(strName)) {
 					dgvDatabase.SetDataGridViewComboBoxColumn(strName);
 				}
 			}

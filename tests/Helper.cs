@@ -38,6 +38,21 @@ public class Helper : IDisposable
 		Application.DoEvents();
 	}
 
+	// Types text into a cell as a user would and ends the edit; returns whether the edit ended.
+	public bool Type(DataGridView dgv, int row, string column, string text)
+	{
+		dgv.CurrentCell = dgv.Rows[row].Cells[column];
+		dgv.BeginEdit(true);
+		if (dgv.EditingControl is ComboBox) {
+			((ComboBox)dgv.EditingControl).SelectedIndex = ((ComboBox)dgv.EditingControl).FindStringExact(text);
+		} else {
+			dgv.EditingControl.Text = text;
+		}
+		bool ended = dgv.EndEdit();
+		Application.DoEvents();
+		return ended;
+	}
+
 	// Closes the next message box and returns its title.
 	public string CloseMessageBox(Action action)
 	{
