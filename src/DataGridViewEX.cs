@@ -43,7 +43,7 @@ namespace BESTTIME_MASTER_for_RINK
 
 		private bool ValidateCurrentRow()
 		{
-			if (!EndEdit()) {
+			if (!EndEdit() && IsCurrentCellInEditMode) {
 				return false;
 			}
 			if (drAdded != null && CurrentRow.DataBoundItem is DataRowView && ((DataRowView)CurrentRow.DataBoundItem).Row == drAdded) {
@@ -54,6 +54,7 @@ namespace BESTTIME_MASTER_for_RINK
 			DataGridViewCellCancelEventArgs e = new DataGridViewCellCancelEventArgs(CurrentCell.ColumnIndex, CurrentCell.RowIndex);
 			OnRowValidating(e);
 			if (!e.Cancel) {
+				BindingContext[DataSource].EndCurrentEdit();
 				OnRowValidated(new DataGridViewCellEventArgs(CurrentCell.ColumnIndex, CurrentCell.RowIndex));
 			}
 			return !e.Cancel;
@@ -112,10 +113,26 @@ namespace BESTTIME_MASTER_for_RINK
 			DataGridViewCellValidatingEventArgs text = GetTextValidatingEventArgs(e.ColumnIndex, e.RowIndex);
 			if (isMono && e.Context == DataGridViewDataErrorContexts.Commit) {
 				base.OnCellValidating(text);
+				if (!text.Cancel && Convert.ToString(text.FormattedValue).Equals("")) {
+					// 空の入力は値なし
+					CancelEdit();
+					CurrentCell.Value = DBNull.Value;
+					OnCellEndEdit(new DataGridViewCellEventArgs(e.ColumnIndex, e.RowIndex));
+					return;
+				}
 			}
 			if (!text.Cancel) {
 				base.OnDataError(displayErrorDialogIfNoHandler, e);
 			}
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			// 空にしたセルは、クリックした先へ移る前に入力を終える
+			if (isMono && IsCurrentCellInEditMode && Convert.ToString(CurrentCell.EditedFormattedValue).Equals("")) {
+				EndEdit();
+			}
+			base.OnMouseDown(e);
 		}
 
 		protected override void OnCellEndEdit(DataGridViewCellEventArgs e)

@@ -155,12 +155,14 @@ namespace BESTTIME_MASTER_for_RINK
 			gbDatabaseFilter.Controls[1].TextChanged += DatabaseFilter_Changed;
 			((ComboBox)gbDatabaseFilter.Controls["cbFilter"]).SelectedIndexChanged += DatabaseFilter_Changed;
 			foreach (SplitContainer sc in new SplitContainer[] { scBesttimeView1, scIndivisualView1, scRaceView1 }) {
-				sc.SplitterMoved += SplitContainer_SplitterMoved;
+				sc.SplitterMoved += SplitContainer_SplitterMovedOnce;
 			}
 			foreach (DataGridViewEX dgv in new DataGridViewEX[] { dgvIndivisual, dgvRace }) {
 				dgv.CellBeginEdit += dgv_CellBeginEdit;
 				dgv.EditingControlShowing += dgv_EditingControlShowing;
 				dgv.RowValidating += dgv_RowValidating;
+				dgv.RowValidated += dgv_RowValidated;
+				dgv.CellValueChanged += dgv_CellValueChanged;
 			}
 			foreach (DataGridViewEX dgv in new DataGridViewEX[] { dgvIndivisualLap, dgvRaceLap }) {
 				dgv.DefaultValuesNeeded += dgvLap_DefaultValuesNeeded;
@@ -172,6 +174,7 @@ namespace BESTTIME_MASTER_for_RINK
 			}
 			foreach (DataGridViewEX dgv in new DataGridViewEX[] { dgvIndivisual, dgvRace, dgvIndivisualLap, dgvRaceLap }) {
 				dgv.CellEndEdit += DataGridViewEX_CellEndEdit;
+				dgv.ColumnWidthChanged += dgv_ColumnWidthChanged;
 			}
 		}
 	}

@@ -72,6 +72,18 @@ namespace BESTTIME_MASTER_for_RINK
 			}
 		}
 
+		// Mono は設定した SplitterDistance を 1 ずらすことがあり、SplitterMoved が繰り返されるため、処理中の呼び出しは無視する
+		private bool isSplitterMoving;
+
+		private void SplitContainer_SplitterMovedOnce(object sender, SplitterEventArgs e)
+		{
+			if (!isSplitterMoving) {
+				isSplitterMoving = true;
+				SplitContainer_SplitterMoved(sender, e);
+				isSplitterMoving = false;
+			}
+		}
+
 		private void SetAutoCompleteSource(AutoCompleteStringCollection ac, string strSQL)
 		{
 			ac.Clear();
@@ -150,6 +162,60 @@ namespace BESTTIME_MASTER_for_RINK
 		private void SetdgvEvent(object sender, EventArgs e)
 		{
 			SetdgvData(dgvEvent, 0, "SELECT 選手情報.氏名, 選手情報.性別, MIN(記録DB.記録) AS 記録 FROM 記録DB INNER JOIN 選手情報 ON 記録DB.選手ID = 選手情報.選手ID WHERE 記録DB.競技ID = ? AND (? = 'すべて' OR 選手情報.性別 = ?) GROUP BY 選手情報.選手ID, 選手情報.氏名, 選手情報.性別 ORDER BY MIN(記録DB.記録)", cbEventEvent.SelectedValue, cbEventSex.Text, cbEventSex.Text);
+		}
+
+		// 新しい行を登録済みの大会（個人）・選手（レース）に結び付ける
+		private void dgv_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+		{
+			DataGridViewEX dgv = (DataGridViewEX)sender;
+			string strName = dgv.Columns[e.ColumnIndex].Name;
+			DataGridViewRow row = dgv.Rows[e.RowIndex];
+			string strID;
+			if (dgv == dgvIndivisual && (strName.Equals("大会") || strName.Equals("日付") || strName.Equals("会場"))) {
+				strID = MainModule.GetIDfromName("大会情報", new string[] { "大会", "日付", "会場" }, new string[] { Convert.ToString(row.Cells["大会"].Value), Convert.ToString(row.Cells["日付"].Value), Convert.ToString(row.Cells["会場"].Value) }, new Type[] { typeof(string), typeof(DateTime), typeof(string) });
+				row.Cells["大会ID"].Value = strID.Equals("") ? (object)DBNull.Value : strID;
+			} else if (dgv == dgvRace && strName.Equals("氏名")) {
+				strID = MainModule.GetIDfromName("選手DB", new string[] { "氏名" }, new string[] { Convert.ToString(row.Cells["氏名"].Value) }, new Type[] { typeof(string) });
+				row.Cells["選手ID"].Value = strID.Equals("") ? (object)DBNull.Value : strID;
+				if (!strID.Equals("")) {
+					row.Cells["性別ID"].Value = MainModule.GetValuefromSQL("SELECT 性別ID FROM 選手DB WHERE 選手ID = ?", strID);
+				}
+			}
+		}
+
+		// 行を離れたとき、追加・変更・削除された記録を記録DB に書き込む（intKeyID で行を探す）
+		private void dgv_RowValidated(object sender, DataGridViewCellEventArgs e)
+		{
+			DataGridViewEX dgv = (DataGridViewEX)sender;
+			DataRow[] dr = ((DataTable)dgv.DataSource).Select((dgv == dgvIndivisual ? "大会ID" : "選手ID") + " = " + intKeyID);
+			if (dr.Length == 0 || dr[0].RowState == DataRowState.Unchanged) {
+				return;
+			}
+			for (int i = intFrozenIndex + 1; i < dgv.Columns.Count; i++) {
+				string strName = dgv.Columns[i].Name;
+				object original = dr[0].RowState == DataRowState.Added ? DBNull.Value : dr[0][strName, DataRowVersion.Original];
+				object[] keys = { dr[0]["大会ID"], dr[0]["選手ID"], strName };
+				if (dr[0][strName].Equals(original)) {
+					continue;
+				} else if (dr[0][strName] == DBNull.Value) {
+					MainModule.ExecuteSQL("DELETE FROM 記録DB WHERE 大会ID = ? AND 選手ID = ? AND 競技ID = ?", keys);
+				} else if (original == DBNull.Value) {
+					MainModule.ExecuteSQL("INSERT INTO 記録DB (記録, 大会ID, 選手ID, 競技ID) VALUES (?, ?, ?, ?)", new object[] { dr[0][strName] }.Concat(keys).ToArray());
+				} else {
+					MainModule.ExecuteSQL("UPDATE 記録DB SET 記録 = ? WHERE 大会ID = ? AND 選手ID = ? AND 競技ID = ?", new object[] { dr[0][strName] }.Concat(keys).ToArray());
+				}
+			}
+			dr[0].AcceptChanges();
+		}
+
+		// 記録列の幅をそろえる
+		private void dgv_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
+		{
+			DataGridViewEX dgv = (DataGridViewEX)sender;
+			int intIndex = dgv.Name.Contains("Lap") ? dgv.Columns["記録"].Index - 1 : intFrozenIndex;
+			if (e.Column.Index > intIndex && e.Column.Width != (dgv.Name.Contains("Lap") ? Settings.Instance.LapColumnWidth : Settings.Instance.RecordColumnWidth)) {
+				SetColumnWidth(dgv, intIndex, e.Column.Width);
+			}
 		}
 
 		// データベース：選手・大会・競技は情報クエリ、その他はマスタ
