@@ -37,7 +37,7 @@ namespace BESTTIME_MASTER_for_RINK
 
 		protected override void OnValidating(CancelEventArgs e)
 		{
-			e.Cancel = isMono && CurrentCell != null && !ValidateCurrentRow();
+			e.Cancel = isMono && CurrentCell != null && !ContainsFocus && !ValidateCurrentRow();
 			base.OnValidating(e);
 		}
 
@@ -97,8 +97,10 @@ namespace BESTTIME_MASTER_for_RINK
 			DataGridViewCellValidatingEventArgs text = GetTextValidatingEventArgs(e.ColumnIndex, e.RowIndex);
 			base.OnCellValidating(text);
 			e.Cancel = text.Cancel;
-			parsed = new DataGridViewCellParsingEventArgs(e.RowIndex, e.ColumnIndex, text.FormattedValue, CurrentCell.ValueType, CurrentCell.InheritedStyle);
-			OnCellParsing(parsed);
+			if (!e.Cancel) {
+				parsed = new DataGridViewCellParsingEventArgs(e.RowIndex, e.ColumnIndex, text.FormattedValue, CurrentCell.ValueType, CurrentCell.InheritedStyle);
+				OnCellParsing(parsed);
+			}
 		}
 
 		// 入力された文字列の CellValidating 引数（コンストラクターは公開されていない）
@@ -116,6 +118,7 @@ namespace BESTTIME_MASTER_for_RINK
 				if (!text.Cancel && Convert.ToString(text.FormattedValue).Equals("")) {
 					// 空の入力は値なし
 					CancelEdit();
+					Focus();
 					CurrentCell.Value = DBNull.Value;
 					OnCellEndEdit(new DataGridViewCellEventArgs(e.ColumnIndex, e.RowIndex));
 					return;

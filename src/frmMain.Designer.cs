@@ -32,6 +32,7 @@ namespace BESTTIME_MASTER_for_RINK
 			dgv.ReadOnly = isReadOnly;
 			dgv.AllowUserToAddRows = !isReadOnly;
 			dgv.AllowUserToDeleteRows = false;
+			dgv.Tag = "";
 			return dgv;
 		}
 
@@ -163,6 +164,7 @@ namespace BESTTIME_MASTER_for_RINK
 				dgv.RowValidating += dgv_RowValidating;
 				dgv.RowValidated += dgv_RowValidated;
 				dgv.CellValueChanged += dgv_CellValueChanged;
+				dgv.CurrentCellChanged += dgv_CurrentCellChanged;
 			}
 			foreach (DataGridViewEX dgv in new DataGridViewEX[] { dgvIndivisualLap, dgvRaceLap }) {
 				dgv.DefaultValuesNeeded += dgvLap_DefaultValuesNeeded;

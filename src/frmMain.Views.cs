@@ -208,6 +208,26 @@ namespace BESTTIME_MASTER_for_RINK
 			dr[0].AcceptChanges();
 		}
 
+		// 記録のセルを選ぶと、その記録のラップタイムを下の一覧に表示する（記録がまだなければ Tag は "-1"）
+		private void dgv_CurrentCellChanged(object sender, EventArgs e)
+		{
+			DataGridViewEX dgv = (DataGridViewEX)sender;
+			DataGridViewEX dgvLap = dgv == dgvIndivisual ? dgvIndivisualLap : dgvRaceLap;
+			if (dgv.CurrentCell != null && dgv.CurrentCell.ColumnIndex > intFrozenIndex && !dgv.CurrentRow.IsNewRow) {
+				dgvLap.Tag = Convert.ToString(MainModule.GetValuefromSQL("SELECT 記録ID FROM 記録DB WHERE 大会ID = ? AND 選手ID = ? AND 競技ID = ?", dgv.CurrentRow.Cells["大会ID"].Value, dgv.CurrentRow.Cells["選手ID"].Value, dgv.CurrentCell.OwningColumn.Name));
+				if (dgvLap.Tag.Equals("")) {
+					dgvLap.Tag = "-1";
+				}
+				// Mono では新しい行のセルに値を設定できないため、表示中は新しい行を出さない
+				dgvLap.AllowUserToAddRows = false;
+				SetdgvLapData(dgv, dgvLap);
+				dgvLap.AllowUserToAddRows = true;
+			} else if (dgvLap.DataSource != null) {
+				dgvLap.Tag = "";
+				SetdgvLapDataNothing(dgvLap);
+			}
+		}
+
 		// 記録列の幅をそろえる
 		private void dgv_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
 		{

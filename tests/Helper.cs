@@ -53,7 +53,7 @@ public class Helper : IDisposable
 		return ended;
 	}
 
-	// Closes the next message box and returns its title.
+	// Closes the message boxes the action shows and returns the first one's title.
 	public string CloseMessageBox(Action action)
 	{
 		string title = null;
@@ -61,9 +61,8 @@ public class Helper : IDisposable
 		timer.Tick += (s, e) => {
 			Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible);
 			if (box != null) {
-				title = box.Text;
+				title = title ?? box.Text;
 				box.Close();
-				timer.Stop();
 			}
 		};
 		timer.Start();
