@@ -143,6 +143,7 @@ namespace BESTTIME_MASTER_for_RINK
 			// イベント
 			Load += frmMain_Load;
 			tscbSelectView.SelectedIndexChanged += tscbSelectView_SelectedIndexChanged;
+			tsmiPrint.Click += tsmiPrint_Click;
 			cbBesttimeSex.SelectedIndexChanged += SetdgvBesttime;
 			lbIndivisualName.SelectedIndexChanged += SetdgvIndivisual;
 			lbRaceName.SelectedIndexChanged += SetdgvRace;

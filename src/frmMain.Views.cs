@@ -299,6 +299,13 @@ namespace BESTTIME_MASTER_for_RINK
 			SetRowFilter();
 		}
 
+		// 印刷：表示中の画面の印刷プレビュー
+		private void tsmiPrint_Click(object sender, EventArgs e)
+		{
+			SetdgvPrint();
+			PrintModule.ShowPrintPreview();
+		}
+
 		// 表示メニュー：列の表示・非表示（グラフ画面はチェックのみ）
 		private void tsmiView_Click(object sender, EventArgs e)
 		{
