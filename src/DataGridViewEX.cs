@@ -112,10 +112,13 @@ namespace BESTTIME_MASTER_for_RINK
 		protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
 		{
 			// 変換できない文字列も、まず CellValidating で検証する
-			DataGridViewCellValidatingEventArgs text = GetTextValidatingEventArgs(e.ColumnIndex, e.RowIndex);
 			if (isMono && e.Context == DataGridViewDataErrorContexts.Commit) {
+				DataGridViewCellValidatingEventArgs text = GetTextValidatingEventArgs(e.ColumnIndex, e.RowIndex);
 				base.OnCellValidating(text);
-				if (!text.Cancel && Convert.ToString(text.FormattedValue).Equals("")) {
+				if (text.Cancel) {
+					return;
+				}
+				if (Convert.ToString(text.FormattedValue).Equals("")) {
 					// 空の入力は値なし
 					CancelEdit();
 					Focus();
@@ -124,9 +127,7 @@ namespace BESTTIME_MASTER_for_RINK
 					return;
 				}
 			}
-			if (!text.Cancel) {
-				base.OnDataError(displayErrorDialogIfNoHandler, e);
-			}
+			base.OnDataError(displayErrorDialogIfNoHandler, e);
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)

@@ -195,14 +195,15 @@ namespace BESTTIME_MASTER_for_RINK
 				string strName = dgv.Columns[i].Name;
 				object original = dr[0].RowState == DataRowState.Added ? DBNull.Value : dr[0][strName, DataRowVersion.Original];
 				object[] keys = { dr[0]["大会ID"], dr[0]["選手ID"], strName };
+				object[] values = new object[] { dr[0][strName] }.Concat(keys).ToArray();
 				if (dr[0][strName].Equals(original)) {
 					continue;
 				} else if (dr[0][strName] == DBNull.Value) {
 					MainModule.ExecuteSQL("DELETE FROM 記録DB WHERE 大会ID = ? AND 選手ID = ? AND 競技ID = ?", keys);
 				} else if (original == DBNull.Value) {
-					MainModule.ExecuteSQL("INSERT INTO 記録DB (記録, 大会ID, 選手ID, 競技ID) VALUES (?, ?, ?, ?)", new object[] { dr[0][strName] }.Concat(keys).ToArray());
+					MainModule.ExecuteSQL("INSERT INTO 記録DB (記録, 大会ID, 選手ID, 競技ID) VALUES (?, ?, ?, ?)", values);
 				} else {
-					MainModule.ExecuteSQL("UPDATE 記録DB SET 記録 = ? WHERE 大会ID = ? AND 選手ID = ? AND 競技ID = ?", new object[] { dr[0][strName] }.Concat(keys).ToArray());
+					MainModule.ExecuteSQL("UPDATE 記録DB SET 記録 = ? WHERE 大会ID = ? AND 選手ID = ? AND 競技ID = ?", values);
 				}
 			}
 			dr[0].AcceptChanges();
