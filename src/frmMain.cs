@@ -39,9 +39,12 @@ namespace BESTTIME_MASTER_for_RINK
 							strPlayerKana = strValue;
 							break;
 						case "生年月日":
-							// The edited date is reformatted as yyyy/MM/dd to match the other
-							// dates placed between # marks; an unparsable string throws here.
-							DateTime datetime = Convert.ToDateTime(strValue);
+							// The edited date is reformatted as yyyy/MM/dd like the displayed
+							// dates; an unparsable string matches no row and is left to the grid.
+							DateTime datetime;
+							if (!DateTime.TryParse(strValue, out datetime)) {
+								return false;
+							}
 							strPlayerBLD = datetime.ToString("yyyy/MM/dd");
 							break;
 						case "性別":
@@ -57,7 +60,7 @@ namespace BESTTIME_MASTER_for_RINK
 					}
 					// Single quotes are doubled in every text value so names containing an
 					// apostrophe stay inside the SQL string literal.
-					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 選手ID FROM 選手情報 WHERE 氏名 = '" + strPlayerName.Replace("'", "''") + "' AND ﾌﾘｶﾞﾅ = '" + strPlayerKana.Replace("'", "''") + "' AND 生年月日 = #" + strPlayerBLD + "# AND 性別 = '" + strPlayerSEX.Replace("'", "''") + "'" + strRowID);
+					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 選手ID FROM 選手情報 WHERE 氏名 = '" + strPlayerName.Replace("'", "''") + "' AND ﾌﾘｶﾞﾅ = '" + strPlayerKana.Replace("'", "''") + "' AND 生年月日 = ? AND 性別 = '" + strPlayerSEX.Replace("'", "''") + "'" + strRowID, strPlayerBLD.Equals("") ? DBNull.Value : (object)Convert.ToDateTime(strPlayerBLD));
 					if (dt.Rows.Count != 0) {
 						MessageBox.Show("氏名 " + strPlayerName + ", ﾌﾘｶﾞﾅ " + strPlayerKana + ", 生年月日 " + strPlayerBLD + ", 性別 " + strPlayerSEX + " は既に登録されています。", "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return true;
@@ -74,7 +77,10 @@ namespace BESTTIME_MASTER_for_RINK
 							strRaceName = strValue;
 							break;
 						case "日付":
-							DateTime datetime1 = Convert.ToDateTime(strValue);
+							DateTime datetime1;
+							if (!DateTime.TryParse(strValue, out datetime1)) {
+								return false;
+							}
 							strRaceDate = datetime1.ToString("yyyy/MM/dd");
 							break;
 						case "会場":
@@ -86,7 +92,7 @@ namespace BESTTIME_MASTER_for_RINK
 					if (dgvDatabase.CurrentRow.Cells[strIDColumnName].Value != DBNull.Value) {
 						strRowID = " AND " + strIDColumnName + " <> " + dgvDatabase.CurrentRow.Cells[strIDColumnName].Value.ToString();
 					}
-					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 大会ID FROM 大会情報 WHERE 大会 = '" + strRaceName.Replace("'", "''") + "' AND 日付 = #" + strRaceDate + "# AND 会場 = '" + strRacePlace.Replace("'", "''") + "'" + strRowID);
+					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 大会ID FROM 大会情報 WHERE 大会 = '" + strRaceName.Replace("'", "''") + "' AND 日付 = ? AND 会場 = '" + strRacePlace.Replace("'", "''") + "'" + strRowID, strRaceDate.Equals("") ? DBNull.Value : (object)Convert.ToDateTime(strRaceDate));
 					if (dt.Rows.Count != 0) {
 						MessageBox.Show("大会 " + strRaceName + ", 日付 " + strRaceDate + ", 会場 " + strRacePlace + " は既に登録されています。", "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return true;

@@ -76,7 +76,7 @@ namespace System.Data.OleDb
 		// Access dialect -> SQLite
 		internal string Translate(string sql)
 		{
-			sql = Regex.Replace(sql, "#([^#]*)#", m => m.Groups[1].Value.Trim() == "" ? "NULL" : "'" + DateTime.Parse(m.Groups[1].Value).ToString("yyyy-MM-dd HH:mm:ss") + "'");
+			sql = Regex.Replace(sql, "#([^#]*)#", m => "'" + DateTime.Parse(m.Groups[1].Value).ToString("yyyy-MM-dd HH:mm:ss") + "'");
 			Match t = Regex.Match(sql, @"^\s*TRANSFORM\s+(\w+)\((.+?)\)\s+SELECT\s+(.+?)\s+FROM\s+(.+)\s+PIVOT\s+(.+?)\s+IN\s*\((.*)\)\s*$", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 			if (!t.Success) {
 				return sql;

@@ -48,11 +48,21 @@ public class DatabaseTests : IDisposable
 		h.Type(dgv, 2, "氏名", "山田太郎");
 		h.Type(dgv, 2, "ﾌﾘｶﾞﾅ", "ﾔﾏﾀﾞﾀﾛｳ");
 		h.Type(dgv, 2, "性別", "男");
+		Assert.False(h.Type(dgv, 2, "生年月日", "abc"));
 		Assert.Equal("入力エラー", h.CloseMessageBox(() => h.Type(dgv, 2, "生年月日", "2001/02/03")));
 		dgv.CancelEdit();
 		DataTable dt = MainModule.GetTableFromSQL("SELECT 氏名, 生年月日, 性別, グループ FROM 選手情報 ORDER BY 選手ID");
 		Assert.Equal(2, dt.Rows.Count);
 		Assert.Equal(new object[] { "鈴木花子", new DateTime(2002, 3, 4), "女", "B組" }, dt.Rows[1].ItemArray);
+		MainModule.ExecuteSQL("INSERT INTO 会場マスタ (会場) VALUES ('中央リンク')");
+		Table("大会");
+		h.Type(dgv, 0, "大会", "春季大会");
+		h.Type(dgv, 0, "日付", "2026/04/05");
+		h.Type(dgv, 0, "会場", "中央リンク");
+		h.Type(dgv, 1, "大会", "春季大会");
+		h.Type(dgv, 1, "会場", "中央リンク");
+		Assert.False(h.Type(dgv, 1, "日付", "abc"));
+		Assert.Equal("入力エラー", h.CloseMessageBox(() => h.Type(dgv, 1, "日付", "2026/04/05")));
 	}
 
 	[Fact]
