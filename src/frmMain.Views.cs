@@ -221,6 +221,8 @@ namespace BESTTIME_MASTER_for_RINK
 				}
 				// Mono では新しい行のセルに値を設定できないため、表示中は新しい行を出さない
 				dgvLap.AllowUserToAddRows = false;
+				// 前回のコンボボックス列も残さない
+				dgvLap.Columns.Clear();
 				SetdgvLapData(dgv, dgvLap);
 				dgvLap.AllowUserToAddRows = true;
 			} else if (dgvLap.DataSource != null) {

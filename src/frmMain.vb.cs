@@ -123,9 +123,9 @@ namespace BESTTIME_MASTER_for_RINK
 					// 記録セルの更新
 					string strColumnName = dgv.Columns[dgv.Columns.Count - 1].Name;
                     // 記録DB is only updated when the final lap time is smaller than the value in
-                    // the selected cell of the parent grid, so a slower time never replaces a
-                    // better one there.
-                    if (Operators.ConditionalCompareObjectLess(dr[0][strColumnName], dgvSelect.CurrentCell.Value, false)) {
+                    // the selected cell of the parent grid or that cell is empty, so a slower
+                    // time never replaces a better one there.
+                    if (dgvSelect.CurrentCell.Value == DBNull.Value || Operators.ConditionalCompareObjectLess(dr[0][strColumnName], dgvSelect.CurrentCell.Value, false)) {
 						cmd.CommandText = "UPDATE 記録DB SET 記録 = ? WHERE 記録ID = ?";
 						cmd.Parameters.Clear();
 						cmd.Parameters.AddWithValue("?", dr[0][strColumnName]);

@@ -12,7 +12,7 @@ public class LapTests : IDisposable
 	{
 		MainModule.ExecuteSQL("INSERT INTO 大会DB (大会, 日付) VALUES ('春季大会', ?)", new DateTime(2026, 4, 5));
 		MainModule.ExecuteSQL("INSERT INTO 選手DB (氏名, 性別ID) VALUES ('山田太郎', 1)");
-		MainModule.ExecuteSQL("INSERT INTO 競技DB (競技, 距離) VALUES ('1000m', 1000)");
+		MainModule.ExecuteSQL("INSERT INTO 競技DB (競技, 距離) VALUES ('1000m', 1000), ('500m', 500)");
 		MainModule.ExecuteSQL("INSERT INTO 記録DB (大会ID, 選手ID, 競技ID, 記録) VALUES (1, 1, 1, 84.0)");
 		MainModule.ExecuteSQL("INSERT INTO レースマスタ (レース) VALUES ('予選'), ('決勝')");
 		h.Start();
@@ -50,6 +50,16 @@ public class LapTests : IDisposable
 		h.Type(lap, 0, "レーン", "アウト");
 		lap.CurrentCell = lap.Rows[1].Cells["レース"];
 		Assert.Equal(2L, MainModule.GetValuefromSQL("SELECT COUNT(*) FROM ラップタイムDB WHERE レーンID = 2"));
+	}
+
+	[Fact]
+	public void AFinalLapFillsAnEmptyTime()
+	{
+		dgv.CurrentCell = dgv.Rows[0].Cells["2"];
+		h.Type(lap, 0, "レース", "予選");
+		h.Type(lap, 0, "500", "41.50");
+		lap.CurrentCell = lap.Rows[1].Cells["レース"];
+		Assert.Equal(41.5, Convert.ToDouble(dgv.Rows[0].Cells["2"].Value));
 	}
 
 	[Fact]
