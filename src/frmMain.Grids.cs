@@ -1,11 +1,6 @@
-using VB = Microsoft.VisualBasic;
-
-using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.Data;
 using System.Data.OleDb;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace BESTTIME_MASTER_for_RINK
@@ -30,7 +25,7 @@ namespace BESTTIME_MASTER_for_RINK
 			DataRow[] dr = null;
 			// intLapKeyID packs レースID and レーンID as レースID*10 + レーンID, so レーンID must be a single
 			// digit; for example 123 selects レースID 12, レーンID 3.
-			dr = dt.Select("レースID = " + Conversions.ToString(intLapKeyID / 10) + "AND レーンID = " + Conversions.ToString(intLapKeyID % 10));
+			dr = dt.Select("レースID = " + (intLapKeyID / 10).ToString() + "AND レーンID = " + (intLapKeyID % 10).ToString());
 			// 記録IDとレースIDとレーンIDから列を延べ更新
 			if (dr.Length == 0) {
 				return;
@@ -63,7 +58,7 @@ namespace BESTTIME_MASTER_for_RINK
 							cmd.Parameters.AddWithValue("?", dr[0]["レーンID"]);
 							cmd.Parameters.AddWithValue("?", dgv.Columns[i].Name);
 							cmd.Parameters.AddWithValue("?", dr[0][i]);
-							cmd.Parameters.Add("?", OleDbType.Date).Value = DateAndTime.Now;
+							cmd.Parameters.Add("?", OleDbType.Date).Value = DateTime.Now;
 							cmd.Parameters.AddWithValue("?", MainModule.strUserID);
 							cmd.ExecuteNonQuery();
 						}
@@ -76,7 +71,7 @@ namespace BESTTIME_MASTER_for_RINK
 							cmd.Parameters.Clear();
 							cmd.Parameters.AddWithValue("?", dr[0]["レースID"]);
 							cmd.Parameters.AddWithValue("?", dr[0]["レーンID"]);
-							cmd.Parameters.Add("?", OleDbType.Date).Value = DateAndTime.Now;
+							cmd.Parameters.Add("?", OleDbType.Date).Value = DateTime.Now;
 							cmd.Parameters.AddWithValue("?", MainModule.strUserID);
 							cmd.Parameters.AddWithValue("?", dr[0]["記録ID"]);
 							cmd.Parameters.AddWithValue("?", dr[0]["レースID", DataRowVersion.Original]);
@@ -103,12 +98,12 @@ namespace BESTTIME_MASTER_for_RINK
 									cmd.Parameters.AddWithValue("?", dr[0]["レーンID"]);
 									cmd.Parameters.AddWithValue("?", dgv.Columns[i].Name);
 									cmd.Parameters.AddWithValue("?", dr[0][i]);
-									cmd.Parameters.Add("?", OleDbType.Date).Value = DateAndTime.Now;
+									cmd.Parameters.Add("?", OleDbType.Date).Value = DateTime.Now;
 									cmd.Parameters.AddWithValue("?", MainModule.strUserID);
 								} else {
 									cmd.CommandText = "UPDATE ラップタイムDB SET ラップタイム = ?, 登録日時 = ?, 登録者ID = ? WHERE 記録ID = ? AND レースID = ? AND レーンID = ? AND 距離 = ?";
 									cmd.Parameters.AddWithValue("?", dr[0][i]);
-									cmd.Parameters.Add("?", OleDbType.Date).Value = DateAndTime.Now;
+									cmd.Parameters.Add("?", OleDbType.Date).Value = DateTime.Now;
 									cmd.Parameters.AddWithValue("?", MainModule.strUserID);
 									cmd.Parameters.AddWithValue("?", dr[0]["記録ID"]);
 									cmd.Parameters.AddWithValue("?", dr[0]["レースID"]);
@@ -125,17 +120,17 @@ namespace BESTTIME_MASTER_for_RINK
                     // 記録DB is only updated when the final lap time is smaller than the value in
                     // the selected cell of the parent grid or that cell is empty, so a slower
                     // time never replaces a better one there.
-                    if (dgvSelect.CurrentCell.Value == DBNull.Value || Operators.ConditionalCompareObjectLess(dr[0][strColumnName], dgvSelect.CurrentCell.Value, false)) {
+                    if (dgvSelect.CurrentCell.Value == DBNull.Value || Convert.ToDouble(dr[0][strColumnName]) < Convert.ToDouble(dgvSelect.CurrentCell.Value)) {
 						cmd.CommandText = "UPDATE 記録DB SET 記録 = ? WHERE 記録ID = ?";
 						cmd.Parameters.Clear();
 						cmd.Parameters.AddWithValue("?", dr[0][strColumnName]);
 						cmd.Parameters.AddWithValue("?", dr[0]["記録ID"]);
 						cmd.ExecuteNonQuery();
-						dgvSelect.CurrentCell.Value = RuntimeHelpers.GetObjectValue(dr[0][strColumnName]);
+						dgvSelect.CurrentCell.Value = dr[0][strColumnName];
 					}
 					// The lap grid's 記録 cell always shows the final lap time, whether or not 記録DB
 					// changed.
-					dgv.CurrentRow.Cells["記録"].Value = RuntimeHelpers.GetObjectValue(dr[0][strColumnName]);
+					dgv.CurrentRow.Cells["記録"].Value = dr[0][strColumnName];
 					
 					// AcceptChanges makes the row Unchanged, so the next RowValidated on this row
 					// returns early instead of writing the same laps to the database again.
@@ -159,7 +154,7 @@ namespace BESTTIME_MASTER_for_RINK
 				foreach (DataRow dr in MainModule.GetTableFromSQL("SELECT * FROM 競技情報 ORDER BY 距離").Rows) {
 					ToolStripMenuItem tsmi = new ToolStripMenuItem();
 					tsmi.Text = dr["距離"] + "m";
-					tsmi.Tag = RuntimeHelpers.GetObjectValue(dr["競技ID"]);
+					tsmi.Tag = dr["競技ID"];
 					tsmi.Checked = true;
 					tsmi.CheckOnClick = true;
 					tsmi.CheckState = System.Windows.Forms.CheckState.Checked;
@@ -208,7 +203,7 @@ namespace BESTTIME_MASTER_for_RINK
 			strsql += " GROUP BY ラップタイムDB.記録ID, ラップタイムDB.レースID, レースマスタ.レース, ラップタイムDB.レーンID, レーンマスタ.レーン, 記録DB.記録";
 			strsql += " ORDER BY ラップタイムDB.記録ID, ラップタイムDB.レースID, ラップタイムDB.レーンID";
 			strsql += " PIVOT ラップタイムDB.距離 IN (";
-			int intMaxLength = Conversions.ToInteger(MainModule.GetValuefromSQL("SELECT 距離 FROM 競技情報 WHERE 競技ID = " + dgv.Columns[dgv.CurrentCell.ColumnIndex].Name));
+			int intMaxLength = Convert.ToInt32(MainModule.GetValuefromSQL("SELECT 距離 FROM 競技情報 WHERE 競技ID = " + dgv.Columns[dgv.CurrentCell.ColumnIndex].Name));
 			// Split columns are fixed every 400 m up to the event distance; for 1000 m this gives
 			// 400, 800, and the remainder check then adds 1000.
 			for (int i = 400, loopTo = intMaxLength; i <= loopTo; i += 400)
@@ -221,7 +216,7 @@ namespace BESTTIME_MASTER_for_RINK
 			
 			if (intMaxLength % 400 != 0) {
 				//余りがある場合
-				if (Operators.CompareString(strsql.Substring(strsql.Length - 1, 1), "(", false) != 0) {
+				if (!strsql.EndsWith("(")) {
 					strsql += ", ";
 				}
 				strsql += intMaxLength.ToString();
@@ -245,7 +240,7 @@ namespace BESTTIME_MASTER_for_RINK
 			// record shows the finishing split.
 			if (dgvLap.Columns.Contains(intMaxLength.ToString())) {
 				foreach (DataGridViewRow dr in dgvLap.Rows) {
-                    dr.Cells["記録"].Value = RuntimeHelpers.GetObjectValue(dr.Cells[intMaxLength.ToString()].Value);
+                    dr.Cells["記録"].Value = dr.Cells[intMaxLength.ToString()].Value;
                 }
 			}
 			
@@ -302,7 +297,7 @@ namespace BESTTIME_MASTER_for_RINK
 		private void ResettsProgressBar(string strInfo, int Count)
 		{
 			// An empty message hides the progress bar; any other text shows it.
-			tsProgressBar.Visible = Convert.ToBoolean(!(Operators.CompareString(strInfo, "", false) == 0));
+			tsProgressBar.Visible = !strInfo.Equals("");
 			tsProgressBar.Minimum = 0;
 			tsProgressBar.Maximum = Count;
 			tsProgressBar.Value = 0;

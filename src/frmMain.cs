@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 
 namespace BESTTIME_MASTER_for_RINK
 {
@@ -183,7 +181,7 @@ namespace BESTTIME_MASTER_for_RINK
 			SplitContainer sp = (SplitContainer)sender;
 			// The lap pane height is capped at 200 pixels and saved, then the same height is
 			// applied to all three split views so they stay in step.
-			int intHeight = checked(sp.Height - sp.SplitterDistance);
+			int intHeight = sp.Height - sp.SplitterDistance;
 			if (intHeight > 200) {
 				intHeight = 200;
 			}
@@ -193,9 +191,9 @@ namespace BESTTIME_MASTER_for_RINK
 			Settings.SaveToBinaryFile();
 
 			// 個人・レース用
-			scBesttimeView1.SplitterDistance = checked(scBesttimeView1.Height - intHeight);
-			scIndivisualView1.SplitterDistance = checked(scIndivisualView1.Height - intHeight);
-			scRaceView1.SplitterDistance = checked(scRaceView1.Height - intHeight);
+			scBesttimeView1.SplitterDistance = scBesttimeView1.Height - intHeight;
+			scIndivisualView1.SplitterDistance = scIndivisualView1.Height - intHeight;
+			scRaceView1.SplitterDistance = scRaceView1.Height - intHeight;
 		}
 
 		// 大会情報に新規行を挿入しようとしたときの挙動
@@ -309,7 +307,7 @@ namespace BESTTIME_MASTER_for_RINK
 				dgvLap.Tag = System.Convert.ToString(MainModule.GetValuefromSQL("SELECT 記録ID FROM 記録DB WHERE 大会ID = " + dgv.CurrentRow.Cells["大会ID"].Value.ToString() + " AND 選手ID = " + dgv.CurrentRow.Cells["選手ID"].Value.ToString() + " AND 競技ID = " + strDisciplineID));
 
 				// 既に同一条件のレースが登録されていない場合対応
-				if (Operators.ConditionalCompareObjectEqual(dgvLap.Tag, "", false)) {
+				if (dgvLap.Tag.Equals("")) {
 					dgvLap.Tag = "-1";
 				}
 			}
@@ -391,11 +389,11 @@ namespace BESTTIME_MASTER_for_RINK
 		{
 			DataGridViewEX dgv = (DataGridViewEX)sender;
 
-			e.Value = MainModule.GetDatabaseValue(e.Value, dgv.Columns[e.ColumnIndex].Name, Convert.ToBoolean(dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index));
+			e.Value = MainModule.GetDatabaseValue(e.Value, dgv.Columns[e.ColumnIndex].Name, dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index);
 
 			// An empty parsed value becomes DBNull so the database stores no value; lap columns
 			// right of the record column are stored as Single.
-			if (Operators.ConditionalCompareObjectEqual(e.Value, "", false)) {
+			if (e.Value.Equals("")) {
 				e.Value = DBNull.Value;
 			} else if (dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index) {
 				// 記録列の値を Single 型に変換する
@@ -416,9 +414,9 @@ namespace BESTTIME_MASTER_for_RINK
 			}
 
 			// 入力チェック
-			string strValue = Convert.ToString(MainModule.GetDatabaseValue(e.FormattedValue, dgv.Columns[e.ColumnIndex].Name, Convert.ToBoolean(dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index)));
+			string strValue = Convert.ToString(MainModule.GetDatabaseValue(e.FormattedValue, dgv.Columns[e.ColumnIndex].Name, dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index));
 
-			string strError = MainModule.CheckError(dgv.Columns[e.ColumnIndex].Name, strValue, Convert.ToBoolean(dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index));
+			string strError = MainModule.CheckError(dgv.Columns[e.ColumnIndex].Name, strValue, dgv.CurrentCell.ColumnIndex > dgv.Columns["記録"].Index);
 			if (!strError.Equals("")) {
 				MessageBox.Show(strError, "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				e.Cancel = true;
@@ -447,7 +445,7 @@ namespace BESTTIME_MASTER_for_RINK
 			// 現在の選手・レースのラップIDを保存
 			intLapKeyID = 0;
 			if (dgvLap.CurrentRow.Cells["レースID"].Value != DBNull.Value)
-				intLapKeyID = Convert.ToInt32(Operators.AddObject(Operators.MultiplyObject(dgvLap.CurrentRow.Cells["レースID"].Value, 10), dgvLap.CurrentRow.Cells["レーンID"].Value));
+				intLapKeyID = Convert.ToInt32(dgvLap.CurrentRow.Cells["レースID"].Value) * 10 + Convert.ToInt32(dgvLap.CurrentRow.Cells["レーンID"].Value);
 
 			if (dgvLap.CurrentRow.Cells["レースID"].Value == DBNull.Value) {
 				// 空白のとき無視
