@@ -5,10 +5,10 @@ using System.Windows.Forms;
 
 namespace BESTTIME_MASTER_for_RINK
 {
-	public partial class frmMain : System.Windows.Forms.Form
+	public partial class frmMain : Form
 	{
 		
-		private void dgvLap_RowValidated(object sender, System.Windows.Forms.DataGridViewCellEventArgs e)
+		private void dgvLap_RowValidated(object sender, DataGridViewCellEventArgs e)
 		{
 			
 			DataGridViewEX dgv = (DataGridViewEX) sender;
@@ -22,10 +22,9 @@ namespace BESTTIME_MASTER_for_RINK
 			}
 			
 			DataTable dt = ((DataTable) (dgv.DataSource));
-			DataRow[] dr = null;
 			// intLapKeyID packs レースID and レーンID as レースID*10 + レーンID, so レーンID must be a single
 			// digit; for example 123 selects レースID 12, レーンID 3.
-			dr = dt.Select("レースID = " + (intLapKeyID / 10).ToString() + "AND レーンID = " + (intLapKeyID % 10).ToString());
+			DataRow[] dr = dt.Select("レースID = " + (intLapKeyID / 10).ToString() + "AND レーンID = " + (intLapKeyID % 10).ToString());
 			// 記録IDとレースIDとレーンIDから列を延べ更新
 			if (dr.Length == 0) {
 				return;
@@ -36,18 +35,14 @@ namespace BESTTIME_MASTER_for_RINK
 				return;
 			}
 			
-			OleDbConnection cnn = new OleDbConnection(MainModule.Provider);
-			using (cnn) {
-				OleDbCommand cmd = cnn.CreateCommand();
-				using (cmd) {
+			using (OleDbConnection cnn = new OleDbConnection(MainModule.Provider)) {
+				using (OleDbCommand cmd = cnn.CreateCommand()) {
 					cnn.Open();
 					
 					if (dr[0].RowState == DataRowState.Added) {
 						// Only columns to the right of 記録 are distance columns whose names are the
 						// distances; empty cells are skipped, so no lap row is written for them.
-						for (int i = dgv.Columns["記録"].Index + 1, loopTo = dgv.Columns.Count - 1;
-                             i <= loopTo; i++)
-                        {
+						for (int i = dgv.Columns["記録"].Index + 1; i < dgv.Columns.Count; i++) {
 							if (dr[0][i] == DBNull.Value) {
 								continue;
 							}
@@ -77,9 +72,7 @@ namespace BESTTIME_MASTER_for_RINK
 							cmd.Parameters.AddWithValue("?", dr[0]["レースID", DataRowVersion.Original]);
 							cmd.ExecuteNonQuery();
 						}
-						for (int i = dgv.Columns["記録"].Index + 1, loopTo = dgv.Columns.Count - 1;
-                             i <= loopTo; i++)
-                        {
+						for (int i = dgv.Columns["記録"].Index + 1; i < dgv.Columns.Count; i++) {
 							// Each distance column becomes one ラップタイムDB row: a cleared cell
 							// deletes it, a cell that was empty inserts it, and any other change
 							// updates it in place.
@@ -157,7 +150,7 @@ namespace BESTTIME_MASTER_for_RINK
 					tsmi.Tag = dr["競技ID"];
 					tsmi.Checked = true;
 					tsmi.CheckOnClick = true;
-					tsmi.CheckState = System.Windows.Forms.CheckState.Checked;
+					tsmi.CheckState = CheckState.Checked;
 					tsmi.Click += tsmiView_Click;
 					miView.DropDownItems.Add(tsmi);
 				}
@@ -176,7 +169,7 @@ namespace BESTTIME_MASTER_for_RINK
 					tsmi.Text = col.HeaderText;
 					tsmi.Checked = true;
 					tsmi.CheckOnClick = true;
-					tsmi.CheckState = System.Windows.Forms.CheckState.Checked;
+					tsmi.CheckState = CheckState.Checked;
 					tsmi.Click += tsmiView_Click;
 					miView.DropDownItems.Add(tsmi);
 					
@@ -206,8 +199,7 @@ namespace BESTTIME_MASTER_for_RINK
 			int intMaxLength = Convert.ToInt32(MainModule.GetValuefromSQL("SELECT 距離 FROM 競技情報 WHERE 競技ID = " + dgv.Columns[dgv.CurrentCell.ColumnIndex].Name));
 			// Split columns are fixed every 400 m up to the event distance; for 1000 m this gives
 			// 400, 800, and the remainder check then adds 1000.
-			for (int i = 400, loopTo = intMaxLength; i <= loopTo; i += 400)
-            {
+			for (int i = 400; i <= intMaxLength; i += 400) {
 				if (i != 400) {
 					strsql += ", ";
 				}
@@ -228,8 +220,7 @@ namespace BESTTIME_MASTER_for_RINK
 			dgvLap.SetDataGridViewComboBoxColumn("レース");
 			dgvLap.SetDataGridViewComboBoxColumn("レーン");
 			
-			for (int i = 0, loopTo1 = dgvLap.Columns.Count - 1; i <= loopTo1; i++)
-            {
+			for (int i = 0; i < dgvLap.Columns.Count; i++) {
 				dgvLap.SetDataGridViewColumn(i);
 				if (dgvLap.Rows.Count > 0 & dgvLap.CurrentCell == null & dgvLap.Columns[i].Visible) {
 					dgvLap.CurrentCell = dgvLap.Rows[0].Cells[i];

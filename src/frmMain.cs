@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace BESTTIME_MASTER_for_RINK
@@ -11,7 +10,7 @@ namespace BESTTIME_MASTER_for_RINK
 		/// Returns true after showing an error when the edited value would make the current row
 		/// match another stored row; empty input always returns false.
 		/// </summary>
-		private bool CheckDuplication(string strValue, string strColumnName, System.Type t)
+		private bool CheckDuplication(string strValue, string strColumnName, Type t)
 		{
 			// DataGridView編集中のデータの重複を判定する
 			if (!strValue.Equals("")) {
@@ -58,7 +57,7 @@ namespace BESTTIME_MASTER_for_RINK
 					}
 					// Single quotes are doubled in every text value so names containing an
 					// apostrophe stay inside the SQL string literal.
-					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 選手ID FROM 選手情報 WHERE 氏名 = '" + strPlayerName.Replace("'", "''") + "' AND ﾌﾘｶﾞﾅ = '" + strPlayerKana.Replace("'", "''") + "' AND 生年月日 = ? AND 性別 = '" + strPlayerSEX.Replace("'", "''") + "'" + strRowID, strPlayerBLD.Equals("") ? DBNull.Value : (object)Convert.ToDateTime(strPlayerBLD));
+					DataTable dt = MainModule.GetTableFromSQL("SELECT 選手ID FROM 選手情報 WHERE 氏名 = '" + strPlayerName.Replace("'", "''") + "' AND ﾌﾘｶﾞﾅ = '" + strPlayerKana.Replace("'", "''") + "' AND 生年月日 = ? AND 性別 = '" + strPlayerSEX.Replace("'", "''") + "'" + strRowID, strPlayerBLD.Equals("") ? DBNull.Value : (object)Convert.ToDateTime(strPlayerBLD));
 					if (dt.Rows.Count != 0) {
 						MessageBox.Show("氏名 " + strPlayerName + ", ﾌﾘｶﾞﾅ " + strPlayerKana + ", 生年月日 " + strPlayerBLD + ", 性別 " + strPlayerSEX + " は既に登録されています。", "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return true;
@@ -75,11 +74,11 @@ namespace BESTTIME_MASTER_for_RINK
 							strRaceName = strValue;
 							break;
 						case "日付":
-							DateTime datetime1;
-							if (!DateTime.TryParse(strValue, out datetime1)) {
+							DateTime datetime;
+							if (!DateTime.TryParse(strValue, out datetime)) {
 								return false;
 							}
-							strRaceDate = datetime1.ToString("yyyy/MM/dd");
+							strRaceDate = datetime.ToString("yyyy/MM/dd");
 							break;
 						case "会場":
 							strRacePlace = strValue;
@@ -90,7 +89,7 @@ namespace BESTTIME_MASTER_for_RINK
 					if (dgvDatabase.CurrentRow.Cells[strIDColumnName].Value != DBNull.Value) {
 						strRowID = " AND " + strIDColumnName + " <> " + dgvDatabase.CurrentRow.Cells[strIDColumnName].Value.ToString();
 					}
-					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 大会ID FROM 大会情報 WHERE 大会 = '" + strRaceName.Replace("'", "''") + "' AND 日付 = ? AND 会場 = '" + strRacePlace.Replace("'", "''") + "'" + strRowID, strRaceDate.Equals("") ? DBNull.Value : (object)Convert.ToDateTime(strRaceDate));
+					DataTable dt = MainModule.GetTableFromSQL("SELECT 大会ID FROM 大会情報 WHERE 大会 = '" + strRaceName.Replace("'", "''") + "' AND 日付 = ? AND 会場 = '" + strRacePlace.Replace("'", "''") + "'" + strRowID, strRaceDate.Equals("") ? DBNull.Value : (object)Convert.ToDateTime(strRaceDate));
 					if (dt.Rows.Count != 0) {
 						MessageBox.Show("大会 " + strRaceName + ", 日付 " + strRaceDate + ", 会場 " + strRacePlace + " は既に登録されています。", "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return true;
@@ -103,7 +102,7 @@ namespace BESTTIME_MASTER_for_RINK
 					}
 					// Only the distance is compared, so the duplicate test for this table uses the
 					// edited value alone and ignores the other cells.
-					System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT 競技ID FROM 競技DB WHERE 距離 = " + MainModule.GetDataString(strValue, t) + strRowID);
+					DataTable dt = MainModule.GetTableFromSQL("SELECT 競技ID FROM 競技DB WHERE 距離 = " + MainModule.GetDataString(strValue, t) + strRowID);
 					if (dt.Rows.Count != 0) {
 						MessageBox.Show(strValue + " は既に登録されています。", "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						return true;
@@ -121,7 +120,7 @@ namespace BESTTIME_MASTER_for_RINK
 							if (dgvDatabase.CurrentRow.Cells[strIDColumnName].Value != DBNull.Value) {
 								strRowID = " AND " + strIDColumnName + " <> " + dgvDatabase.CurrentRow.Cells[strIDColumnName].Value.ToString();
 							}
-							System.Data.DataTable dt = MainModule.GetTableFromSQL("SELECT " + strColumnName + "ID FROM " + strColumnName + "マスタ WHERE " + strColumnName + " = " + MainModule.GetDataString(strValue, t) + strRowID);
+							DataTable dt = MainModule.GetTableFromSQL("SELECT " + strColumnName + "ID FROM " + strColumnName + "マスタ WHERE " + strColumnName + " = " + MainModule.GetDataString(strValue, t) + strRowID);
 							if (dt.Rows.Count != 0) {
 								MessageBox.Show(strValue + " は既に登録されています。", "入力エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 								return true;
@@ -167,7 +166,7 @@ namespace BESTTIME_MASTER_for_RINK
 				}
 			}
 
-			((System.Data.DataTable)dgvDatabase.DataSource).DefaultView.RowFilter = strFilter;
+			((DataTable)dgvDatabase.DataSource).DefaultView.RowFilter = strFilter;
 		}
 		// SplitContainerでのサイズ設定
 		private void SplitContainer_SplitterMoved(object sender, SplitterEventArgs e)
@@ -301,10 +300,10 @@ namespace BESTTIME_MASTER_for_RINK
 			// tournament, skater and discipline; if no record exists the tag stays "-1".
 			if (dgvLap.Tag.ToString().Equals("-1")) {
 				// 競技ID取得
-				string strDisciplineID = MainModule.GetIDfromName("競技DB", new string[] { "競技" }, new string[] { dgv.Columns[dgv.CurrentCell.ColumnIndex].HeaderText }, new System.Type[] { typeof(string) });
+				string strDisciplineID = MainModule.GetIDfromName("競技DB", new string[] { "競技" }, new string[] { dgv.Columns[dgv.CurrentCell.ColumnIndex].HeaderText }, new Type[] { typeof(string) });
 
 				// 現在の記録IDを算出
-				dgvLap.Tag = System.Convert.ToString(MainModule.GetValuefromSQL("SELECT 記録ID FROM 記録DB WHERE 大会ID = " + dgv.CurrentRow.Cells["大会ID"].Value.ToString() + " AND 選手ID = " + dgv.CurrentRow.Cells["選手ID"].Value.ToString() + " AND 競技ID = " + strDisciplineID));
+				dgvLap.Tag = Convert.ToString(MainModule.GetValuefromSQL("SELECT 記録ID FROM 記録DB WHERE 大会ID = " + dgv.CurrentRow.Cells["大会ID"].Value.ToString() + " AND 選手ID = " + dgv.CurrentRow.Cells["選手ID"].Value.ToString() + " AND 競技ID = " + strDisciplineID));
 
 				// 既に同一条件のレースが登録されていない場合対応
 				if (dgvLap.Tag.Equals("")) {
@@ -459,16 +458,16 @@ namespace BESTTIME_MASTER_for_RINK
 				e.Cancel = true;
 			} else if (dgvLap.CurrentRow.Cells["レースID"].Value == null | dgvLap.CurrentRow.Cells["レーンID"].Value == null) {
 				return;
-				// 同一条件のレース・レーンが存在するかどうかを判定
 			} else {
+				// 同一条件のレース・レーンが存在するかどうかを判定
 				// Every other row is compared on race ID and lane ID together, so the same race
 				// and lane can appear only once in the lap list.
 				foreach (DataGridViewRow row in dgvLap.Rows) {
 					// 現在の行
 					if (row == dgvLap.CurrentRow) {
 						continue;
-						// レースIDとレーンIDが一致
 					} else if (dgvLap.CurrentRow.Cells["レースID"].Value.Equals(row.Cells["レースID"].Value) & dgvLap.CurrentRow.Cells["レーンID"].Value.Equals(row.Cells["レーンID"].Value)) {
+						// レースIDとレーンIDが一致
 						MessageBox.Show("このレースは既に一覧に存在します。（ESCキーでキャンセル）", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 						e.Cancel = true;
 						return;
